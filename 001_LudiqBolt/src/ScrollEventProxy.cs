@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace Ludiq.Bolt
+{
+	[AddComponentMenu("")]
+    public sealed class ScrollEventProxy : EventProxy
+    {
+        /// <summary>
+        /// Raises the same OnScroll hook as PointerEventProxy's scroll callback.
+        /// </summary>
+        public void OnScroll(PointerEventData eventData)
+        {
+            EventBus.Invoke(UnityEvents.OnScroll, gameObject, eventData);
+        }
+    }
+}
