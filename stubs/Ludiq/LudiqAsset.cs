@@ -1,0 +1,178 @@
+// Stand-in for the Ludiq base framework: a small working replacement written from the plug-in's callers; not the framework.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+namespace Ludiq
+{
+    /// <summary>
+    /// A scriptable object whose fields marked [SerializeAs] and properties marked [Serialize] are kept on
+    /// serialize and put back on deserialize, with virtual hooks around both.
+    /// </summary>
+    public abstract class LudiqAsset : ScriptableObject, ISerializationCallbackReceiver
+    {
+        private readonly KeptMembers kept = new KeptMembers();
+
+        protected LudiqAsset() { }
+
+        void ISerializationCallbackReceiver.OnBeforeSerialize()
+        {
+            OnBeforeSerialize();
+            kept.Keep(this);
+        }
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize()
+        {
+            OnBeforeDeserialize();
+            kept.Restore(this);
+            OnAfterDeserialize();
+        }
+
+        protected virtual void OnBeforeSerialize() { }
+
+        protected virtual void OnBeforeDeserialize() { }
+
+        protected virtual void OnAfterDeserialize() { }
+
+        protected virtual void ShowData()
+        {
+            kept.Show(this);
+        }
+    }
+
+    /// <summary>
+    /// The component counterpart of <see cref="LudiqAsset"/>.
+    /// </summary>
+    public abstract class LudiqComponent : MonoBehaviour, ISerializationCallbackReceiver
+    {
+        private readonly KeptMembers kept = new KeptMembers();
+
+        protected LudiqComponent() { }
+
+        void ISerializationCallbackReceiver.OnBeforeSerialize()
+        {
+            OnBeforeSerialize();
+            kept.Keep(this);
+        }
+
+        void ISerializationCallbackReceiver.OnAfterDeserialize()
+        {
+            OnBeforeDeserialize();
+            kept.Restore(this);
+            OnAfterDeserialize();
+        }
+
+        protected virtual void OnBeforeSerialize() { }
+
+        protected virtual void OnBeforeDeserialize() { }
+
+        protected virtual void OnAfterDeserialize() { }
+
+        protected virtual void ShowData()
+        {
+            kept.Show(this);
+        }
+    }
+
+    /// <summary>
+    /// The values of an object's [SerializeAs] fields and [Serialize] properties, over its whole type
+    /// hierarchy (private members of base types too). Lists and arrays are kept as copies, so later changes
+    /// to the live collection do not alter the kept data.
+    /// </summary>
+    internal sealed class KeptMembers
+    {
+        private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        private readonly List<(MemberInfo member, string name, object value)> values = new List<(MemberInfo, string, object)>();
+
+        public void Keep(object owner)
+        {
+            values.Clear();
+
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(Members))
+                {
+                    var serializeAs = field.GetCustomAttribute<SerializeAsAttribute>();
+
+                    if (serializeAs != null)
+                    {
+                        values.Add((field, serializeAs.name, Copy(field.GetValue(owner))));
+                    }
+                }
+
+                foreach (var property in type.GetProperties(Members))
+                {
+                    if (property.IsDefined(typeof(SerializeAttribute), false) && property.GetMethod != null && property.GetIndexParameters().Length == 0)
+                    {
+                        values.Add((property, property.Name, Copy(property.GetValue(owner))));
+                    }
+                }
+            }
+        }
+
+        public void Restore(object owner)
+        {
+            foreach (var (member, _, value) in values)
+            {
+                if (member is FieldInfo field)
+                {
+                    field.SetValue(owner, Copy(value));
+                }
+                else if (member is PropertyInfo property && property.SetMethod != null)
+                {
+                    property.SetValue(owner, Copy(value));
+                }
+            }
+        }
+
+        public void Show(UnityEngine.Object owner)
+        {
+            var text = new StringBuilder();
+            text.Append("Data of ").Append(owner.ToSafeString()).Append(':');
+
+            if (values.Count == 0)
+            {
+                text.AppendLine().Append("(nothing kept yet)");
+            }
+
+            foreach (var (_, name, value) in values)
+            {
+                text.AppendLine().Append(name).Append(": ").Append(Describe(value));
+            }
+
+            UnityEngine.Debug.Log(text.ToString(), owner);
+        }
+
+        private static string Describe(object value)
+        {
+            if (value is IEnumerable items && value is not string)
+            {
+                return "[" + string.Join(", ", items.Cast<object>().Select(item => item.ToSafeString())) + "]";
+            }
+
+            return value.ToSafeString();
+        }
+
+        private static object Copy(object value)
+        {
+            if (value is Array array)
+            {
+                return array.Clone();
+            }
+
+            var type = value?.GetType();
+
+            if (type != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                return Activator.CreateInstance(type, (IEnumerable)value);
+            }
+
+            return value;
+        }
+    }
+}
