@@ -1,5 +1,4 @@
 using UnityEngine;
-using Ludiq.Conversion;
 using UnityEngine.SceneManagement;
 
 namespace Ludiq.Bolt
