@@ -1,0 +1,4 @@
+namespace Ludiq.Bolt
+{
+    public delegate void BoltClassEventHandler(object[] args);
+}

@@ -1,0 +1,10 @@
+namespace Ludiq.Bolt
+{
+    public enum BoltClassScope
+    {
+        Component,
+        Asset,
+        Scene,
+        Singleton
+    }
+}

@@ -1,0 +1,8 @@
+namespace Ludiq.Bolt
+{
+    public enum GlobalRuntimeMode
+    {
+        Live,
+        Generated
+    }
+}
