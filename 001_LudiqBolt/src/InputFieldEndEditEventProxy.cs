@@ -10,7 +10,7 @@ namespace Ludiq.Bolt
         /// </summary>
         public void Start()
         {
-            GetComponent<UnityEngine.UI.InputField>()?.onEndEdit?.AddListener((string value) => EventBus.Invoke(UnityEvents.OnInputFieldValueChanged, gameObject, value));
+            GetComponent<UnityEngine.UI.InputField>()?.onEndEdit?.AddListener((string value) => EventBus.Invoke(UnityEvents.OnInputFieldEndEdit, gameObject, value));
         }
     }
 }
