@@ -229,7 +229,7 @@ namespace Ludiq.Bolt
         {
             if (isInstantiated) return;
 
-            var mode = GlobalRuntimeMode.Generated;
+            var mode = EditorRuntimeModeBinding.runtimeMode;
             var instantiated = false;
 
             if (mode == GlobalRuntimeMode.Live)
