@@ -116,6 +116,8 @@ namespace Ludiq.Bolt
             isActive = false;
 
             DeactivateImplementation();
+
+            AutoStopCoroutines();
         }
 
         public void Toggle()
@@ -162,6 +164,8 @@ namespace Ludiq.Bolt
                 {
                     activeCoroutine.runner.StopCoroutine(activeCoroutine.coroutine);
                 }
+
+                activeCoroutines.Clear();
             }
         }
 
