@@ -12,11 +12,19 @@ namespace Ludiq.Bolt
     {
         protected GraphAsset()
         {
+            // Every asset starts with the graph that its concrete type makes.
+            _graph = DefaultGraph();
+
             // Builds the root reference and subscribes, so changes in the graph are forwarded
             // through this asset's PropertyChanged.
             definition = GraphReference.New(this, true);
             graph.PropertyChanged += OnPropertyChanged;
         }
+
+        /// <summary>
+        /// The graph a new asset starts with; each concrete asset type supplies it.
+        /// </summary>
+        protected abstract TGraph DefaultGraph();
 
         [DoNotSerialize]
         public TGraph graph
