@@ -11,7 +11,7 @@ namespace Ludiq.Bolt
 	{
 		public bool Equals(EventHook x, EventHook y)
 		{
-			return Equals(x.id, y.id) && x.target == y.target;
+			return object.Equals(x.id, y.id) && x.target == y.target;
 		}
 
 		public int GetHashCode(EventHook obj)
