@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Ludiq.Bolt
@@ -28,10 +29,7 @@ namespace Ludiq.Bolt
             get => _source;
             set
             {
-                if (value == _source) return;
-                nester?.UninstantiateNest();
-                _source = value;
-                nester?.InstantiateNest();
+                if (value != _source) Renest(() => _source = value);
             }
         }
 
@@ -41,10 +39,7 @@ namespace Ludiq.Bolt
             get => _embed;
             set
             {
-                if (value == _embed) return;
-                nester?.UninstantiateNest();
-                _embed = value;
-                nester?.InstantiateNest();
+                if (value != _embed) Renest(() => _embed = value);
             }
         }
 
@@ -54,11 +49,18 @@ namespace Ludiq.Bolt
             get => _asset;
             set
             {
-                if (value == _asset) return;
-                nester?.UninstantiateNest();
-                _asset = value;
-                nester?.InstantiateNest();
+                if (value != _asset) Renest(() => _asset = value);
             }
+        }
+
+        /// <summary>
+        /// The nester lets go of its graph before the change and takes up the new one after it.
+        /// </summary>
+        private void Renest(Action change)
+        {
+            nester?.UninstantiateNest();
+            change();
+            nester?.InstantiateNest();
         }
 
         [DoNotSerialize]
