@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 namespace Ludiq.Bolt
 {
 	[AddComponentMenu("")]
-    public sealed class ScrollEventProxy : EventProxy
+    public sealed class ScrollEventProxy : EventProxy, IScrollHandler
     {
         /// <summary>
         /// Raises the same OnScroll hook as PointerEventProxy's scroll callback.
