@@ -12,12 +12,48 @@ namespace Ludiq.Bolt
     {
         protected readonly List<IGraphParentElement> parentElements = new List<IGraphParentElement>();
 
-        public IGraphRoot root { get; protected set; }
+        /// <summary>
+        /// The graph of each level, taken when the level is entered, so that a pointer keeps the
+        /// graphs it was made for.
+        /// </summary>
+        private readonly List<IGraph> graphs = new List<IGraph>();
+
+        public IGraphRoot root { get; private set; }
 
         /// <summary>
         /// The root's child graph, or the child graph of the last parent element entered.
         /// </summary>
-        public IGraph graph => parentElements.Count == 0 ? root.childGraph : parentElements[parentElements.Count - 1].childGraph;
+        public IGraph graph => graphs[graphs.Count - 1];
+
+        protected void Begin(IGraphRoot root, IEnumerable<IGraphParentElement> parentElements)
+        {
+            this.root = root;
+            graphs.Add(root.childGraph);
+
+            foreach (var parentElement in parentElements)
+            {
+                Enter(parentElement);
+            }
+        }
+
+        protected void Enter(IGraphParentElement parentElement)
+        {
+            parentElements.Add(parentElement);
+            graphs.Add(parentElement.childGraph);
+        }
+
+        protected void Exit()
+        {
+            parentElements.RemoveAt(parentElements.Count - 1);
+            graphs.RemoveAt(graphs.Count - 1);
+        }
+
+        protected void End()
+        {
+            root = null;
+            parentElements.Clear();
+            graphs.Clear();
+        }
 
         public UnityEngine.Object instance => root.instanceObject;
 
@@ -47,8 +83,7 @@ namespace Ludiq.Bolt
     {
         internal GraphReference(IGraphRoot root, IEnumerable<IGraphParentElement> parentElements)
         {
-            this.root = root;
-            this.parentElements.AddRange(parentElements);
+            Begin(root, parentElements);
         }
 
         public static GraphReference New(IGraphRoot root, bool ensureValid)
@@ -103,8 +138,7 @@ namespace Ludiq.Bolt
         internal static GraphStack New(IGraphRoot root, IEnumerable<IGraphParentElement> parentElements)
         {
             var stack = pool.Count > 0 ? pool.Pop() : new GraphStack();
-            stack.root = root;
-            stack.parentElements.AddRange(parentElements);
+            stack.Begin(root, parentElements);
             return stack;
         }
 
@@ -119,7 +153,7 @@ namespace Ludiq.Bolt
                 return false;
             }
 
-            parentElements.Add(parentElement);
+            Enter(parentElement);
             return true;
         }
 
@@ -130,7 +164,7 @@ namespace Ludiq.Bolt
                 throw new InvalidOperationException("The graph stack is already at its root.");
             }
 
-            parentElements.RemoveAt(parentElements.Count - 1);
+            Exit();
         }
 
         public GraphReference ToReference()
@@ -143,10 +177,17 @@ namespace Ludiq.Bolt
             return ToReference();
         }
 
+        /// <summary>
+        /// A second call finds the stack already back in the pool and does nothing.
+        /// </summary>
         public void Dispose()
         {
-            root = null;
-            parentElements.Clear();
+            if (root == null)
+            {
+                return;
+            }
+
+            End();
             pool.Push(this);
         }
     }
