@@ -110,7 +110,7 @@ namespace Ludiq.Bolt
 
         private void Instantiate()
         {
-            if (graph == null)
+            if (!_alive || graph == null)
             {
                 return;
             }
