@@ -6,6 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using UnityObject = UnityEngine.Object;
+using static Ludiq.Bolt.Tests.TestClasses;
 
 namespace Ludiq.Bolt.Tests
 {
@@ -72,38 +73,6 @@ namespace Ludiq.Bolt.Tests
 
     public class GraphTests
     {
-        private static void WithObject(Action<GameObject> body)
-        {
-            var go = new GameObject("graphs");
-
-            try
-            {
-                body(go);
-            }
-            finally
-            {
-                UnityObject.Destroy(go);
-            }
-        }
-
-        private static string Warnings(Action body)
-        {
-            var error = Console.Error;
-            var writer = new StringWriter();
-            Console.SetError(writer);
-
-            try
-            {
-                body();
-            }
-            finally
-            {
-                Console.SetError(error);
-            }
-
-            return writer.ToString();
-        }
-
         // A class owning graph g, which holds parent p, whose child graph holds e.
         private static (BoltClass @class, TestClassGraph g, TestParentElement p, TestElement e) ClassTree()
         {
@@ -210,7 +179,7 @@ namespace Ludiq.Bolt.Tests
             var refused = new TestElement { dependenciesMet = false };
             var broken = new ThrowingElement();
 
-            var warnings = Warnings(() => graph.elements.Add(new IGraphElement[] { refused, broken, kept }));
+            var warnings = ErrorLog(() => graph.elements.Add(new IGraphElement[] { refused, broken, kept }));
 
             Assert.Equal(new IGraphElement[] { kept }, graph.elements);
             Assert.Null(refused.graph);
@@ -301,7 +270,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Throws<InvalidOperationException>(() => failure.WrapGraphPing(reference, e));
             Assert.Null(GraphPingUtility.GetTag(null, e));
 
-            var warnings = Warnings(() => Assert.Same(failure, failure.AttachGraphPing(reference, e)));
+            var warnings = ErrorLog(() => Assert.Same(failure, failure.AttachGraphPing(reference, e)));
 
             Assert.Contains("Failed to attach graph ping", warnings);
             Assert.False(failure.TryExtractGraphPing(out var tag));

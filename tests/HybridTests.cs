@@ -4,7 +4,7 @@ using Ludiq.Bolt;
 using UnityEngine;
 using Xunit;
 using Kind = Ludiq.Bolt.HybridConversionUtility.ConversionType;
-using UnityObject = UnityEngine.Object;
+using static Ludiq.Bolt.Tests.TestClasses;
 
 namespace Ludiq.Bolt.Tests
 {
@@ -20,20 +20,6 @@ namespace Ludiq.Bolt.Tests
         private static HybridType H(Type type) => type;
 
         private static HybridType H(BoltType type) => type;
-
-        private static void WithObject(Action<GameObject> body)
-        {
-            var go = new GameObject("hybrid");
-
-            try
-            {
-                body(go);
-            }
-            finally
-            {
-                UnityObject.Destroy(go);
-            }
-        }
 
         // Job 15: a script asks a shell for its hybrid type and tests it against C# and class types.
         [Fact]

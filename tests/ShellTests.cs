@@ -7,6 +7,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static Ludiq.Bolt.Tests.TestClasses;
 
 namespace Ludiq.Bolt.Tests
 {
@@ -64,24 +65,6 @@ namespace Ludiq.Bolt.Tests
             {
                 Application.isPlaying = true;
             }
-        }
-
-        private static string Errors(Action body)
-        {
-            var original = Console.Error;
-            var writer = new StringWriter();
-            Console.SetError(writer);
-
-            try
-            {
-                body();
-            }
-            finally
-            {
-                Console.SetError(original);
-            }
-
-            return writer.ToString();
         }
 
         private static TInner Fails<TInner>(Action call) where TInner : Exception
@@ -148,7 +131,7 @@ namespace Ludiq.Bolt.Tests
                 var go = new GameObject("Player");
                 BoltComponent component = null;
 
-                var errors = Errors(() => component = go.AddBoltComponent(@class));
+                var errors = ErrorLog(() => component = go.AddBoltComponent(@class));
 
                 Assert.Equal(runs, ((IBoltClassShell)component).data.generated is TestGenerated);
                 Assert.Equal(runs, BoltTypeShells.OfType(@class).Contains(component));

@@ -227,6 +227,44 @@ namespace Ludiq.Bolt.Tests
         }
 
         /// <summary>
+        /// Runs the test body with a new game object, and destroys the object after.
+        /// </summary>
+        public static void WithObject(Action<GameObject> body)
+        {
+            var go = new GameObject("test");
+
+            try
+            {
+                body(go);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+
+        /// <summary>
+        /// What the body logged as warnings, errors and exceptions (the error console).
+        /// </summary>
+        public static string ErrorLog(Action body)
+        {
+            var original = Console.Error;
+            var log = new System.IO.StringWriter();
+            Console.SetError(log);
+
+            try
+            {
+                body();
+            }
+            finally
+            {
+                Console.SetError(original);
+            }
+
+            return log.ToString();
+        }
+
+        /// <summary>
         /// Runs the test body with the runtime mode binding set to Live, and puts it back after.
         /// </summary>
         public static void Live(Action body)
