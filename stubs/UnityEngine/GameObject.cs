@@ -84,19 +84,6 @@ namespace UnityEngine
             return default;
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (var component in components)
-            {
-                if (type.IsInstanceOfType(component))
-                {
-                    return component;
-                }
-            }
-
-            return null;
-        }
-
         public void GetComponents<T>(List<T> results)
         {
             results.Clear();

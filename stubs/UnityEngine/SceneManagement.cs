@@ -15,8 +15,6 @@ namespace UnityEngine.SceneManagement
 
         public string name { get; }
 
-        public bool IsValid() => handle != 0;
-
         public bool Equals(Scene other) => handle == other.handle;
 
         public override bool Equals(object other) => other is Scene scene && Equals(scene);
