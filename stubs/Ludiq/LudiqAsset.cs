@@ -19,18 +19,9 @@ namespace Ludiq
 
         protected LudiqAsset() { }
 
-        void ISerializationCallbackReceiver.OnBeforeSerialize()
-        {
-            OnBeforeSerialize();
-            kept.Keep(this);
-        }
+        void ISerializationCallbackReceiver.OnBeforeSerialize() => kept.BeforeSerialize(this, OnBeforeSerialize);
 
-        void ISerializationCallbackReceiver.OnAfterDeserialize()
-        {
-            OnBeforeDeserialize();
-            kept.Restore(this);
-            OnAfterDeserialize();
-        }
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => kept.AfterDeserialize(this, OnBeforeDeserialize, OnAfterDeserialize);
 
         protected virtual void OnBeforeSerialize() { }
 
@@ -53,18 +44,9 @@ namespace Ludiq
 
         protected LudiqComponent() { }
 
-        void ISerializationCallbackReceiver.OnBeforeSerialize()
-        {
-            OnBeforeSerialize();
-            kept.Keep(this);
-        }
+        void ISerializationCallbackReceiver.OnBeforeSerialize() => kept.BeforeSerialize(this, OnBeforeSerialize);
 
-        void ISerializationCallbackReceiver.OnAfterDeserialize()
-        {
-            OnBeforeDeserialize();
-            kept.Restore(this);
-            OnAfterDeserialize();
-        }
+        void ISerializationCallbackReceiver.OnAfterDeserialize() => kept.AfterDeserialize(this, OnBeforeDeserialize, OnAfterDeserialize);
 
         protected virtual void OnBeforeSerialize() { }
 
@@ -89,11 +71,31 @@ namespace Ludiq
 
         private readonly List<(MemberInfo member, string name, object value)> values = new List<(MemberInfo, string, object)>();
 
-        public void Keep(object owner)
+        /// <summary>
+        /// Calls the owner's hook, then keeps the values.
+        /// </summary>
+        public void BeforeSerialize(object owner, Action onBeforeSerialize)
         {
-            values.Clear();
+            onBeforeSerialize();
+            Keep(owner);
+        }
 
-            for (var type = owner.GetType(); type != null; type = type.BaseType)
+        /// <summary>
+        /// Puts the kept values back between the owner's two hooks.
+        /// </summary>
+        public void AfterDeserialize(object owner, Action onBeforeDeserialize, Action onAfterDeserialize)
+        {
+            onBeforeDeserialize();
+            Restore(owner);
+            onAfterDeserialize();
+        }
+
+        /// <summary>
+        /// The fields marked [SerializeAs] over the whole type hierarchy, with their serialized names.
+        /// </summary>
+        public static IEnumerable<(FieldInfo field, string name)> SerializeAsFields(Type type)
+        {
+            for (; type != null; type = type.BaseType)
             {
                 foreach (var field in type.GetFields(Members))
                 {
@@ -101,10 +103,23 @@ namespace Ludiq
 
                     if (serializeAs != null)
                     {
-                        values.Add((field, serializeAs.name, Copy(field.GetValue(owner))));
+                        yield return (field, serializeAs.name);
                     }
                 }
+            }
+        }
 
+        private void Keep(object owner)
+        {
+            values.Clear();
+
+            foreach (var (field, name) in SerializeAsFields(owner.GetType()))
+            {
+                values.Add((field, name, Copy(field.GetValue(owner))));
+            }
+
+            for (var type = owner.GetType(); type != null; type = type.BaseType)
+            {
                 foreach (var property in type.GetProperties(Members))
                 {
                     if (property.IsDefined(typeof(SerializeAttribute), false) && property.GetMethod != null && property.GetIndexParameters().Length == 0)
@@ -115,7 +130,7 @@ namespace Ludiq
             }
         }
 
-        public void Restore(object owner)
+        private void Restore(object owner)
         {
             foreach (var (member, _, value) in values)
             {

@@ -1,6 +1,5 @@
 // Stand-in for the Ludiq base framework (its Odin serializer): a small working replacement written from the plug-in's callers; not the framework.
 using System;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 
 namespace Ludiq.OdinSerializer
@@ -49,16 +48,11 @@ namespace Ludiq.OdinSerializer
         {
             value ??= (T)RuntimeHelpers.GetUninitializedObject(typeof(T));
 
-            for (var type = value.GetType(); type != null; type = type.BaseType)
+            foreach (var (field, name) in KeptMembers.SerializeAsFields(value.GetType()))
             {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (reader.TryReadEntry(name, out var entry))
                 {
-                    var serializeAs = field.GetCustomAttribute<SerializeAsAttribute>();
-
-                    if (serializeAs != null && reader.TryReadEntry(serializeAs.name, out var entry))
-                    {
-                        field.SetValue(value, entry);
-                    }
+                    field.SetValue(value, entry);
                 }
             }
         }
