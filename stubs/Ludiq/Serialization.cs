@@ -49,45 +49,37 @@ namespace Ludiq
             depender.OnAfterDependenciesDeserialized();
         }
 
-        public static void NotifyDependencyDeserializing(ISerializationDependency dependency)
+        public static void NotifyDependencyDeserializing(ISerializationDependency dependency) => Hold(deserializing, dependency);
+
+        public static void NotifyDependencyDeserialized(ISerializationDependency dependency) => Release(deserializing, dependency);
+
+        public static void NotifyDependencyUnavailable(ISerializationDependency dependency) => Hold(unavailable, dependency);
+
+        public static void NotifyDependencyAvailable(ISerializationDependency dependency) => Release(unavailable, dependency);
+
+        /// <summary>
+        /// Marks the dependency as not ready for the reason the set stands for.
+        /// </summary>
+        private static void Hold(HashSet<ISerializationDependency> notReady, ISerializationDependency dependency)
         {
             Ensure.That(nameof(dependency)).IsNotNull(dependency);
 
             lock (@lock)
             {
-                deserializing.Add(dependency);
+                notReady.Add(dependency);
             }
         }
 
-        public static void NotifyDependencyDeserialized(ISerializationDependency dependency)
+        /// <summary>
+        /// Clears that reason, then calls back the dependers that no longer wait on anything.
+        /// </summary>
+        private static void Release(HashSet<ISerializationDependency> notReady, ISerializationDependency dependency)
         {
             Ensure.That(nameof(dependency)).IsNotNull(dependency);
 
             lock (@lock)
             {
-                deserializing.Remove(dependency);
-            }
-
-            CallBackReadyAwaiters();
-        }
-
-        public static void NotifyDependencyUnavailable(ISerializationDependency dependency)
-        {
-            Ensure.That(nameof(dependency)).IsNotNull(dependency);
-
-            lock (@lock)
-            {
-                unavailable.Add(dependency);
-            }
-        }
-
-        public static void NotifyDependencyAvailable(ISerializationDependency dependency)
-        {
-            Ensure.That(nameof(dependency)).IsNotNull(dependency);
-
-            lock (@lock)
-            {
-                unavailable.Remove(dependency);
+                notReady.Remove(dependency);
             }
 
             CallBackReadyAwaiters();
