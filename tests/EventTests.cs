@@ -162,6 +162,79 @@ namespace Ludiq.Bolt.Tests
             }
         }
 
+        // Remove takes off one stored copy per call and leaves the list alone for a handler it
+        // doesn't hold (null included); once the last copy is gone the hook takes new handlers.
+        [Fact]
+        public void RemoveTakesOffOneCopyOfAHeldHandler()
+        {
+            var hook = new EventHook(BoltEvents.Custom, new GameObject("target"));
+            var received = new List<string>();
+            Action<string> a = args => received.Add("a" + args);
+            Action<string> b = args => received.Add("b" + args);
+
+            try
+            {
+                EventBus.Add(hook, a);
+                EventBus.Add(hook, b);
+                EventBus.Add(hook, a);
+                EventBus.Remove(hook, null);
+                EventBus.Invoke(hook, "1");
+
+                EventBus.Remove(hook, a);
+                EventBus.Invoke(hook, "2");
+
+                EventBus.Remove(hook, a);
+                EventBus.Remove(hook, b);
+                EventBus.Remove(hook, b);
+                EventBus.Add(hook, b);
+                EventBus.Invoke(hook, "3");
+
+                Assert.Equal(new[] { "a1", "b1", "a1", "b2", "a2", "b3" }, received);
+            }
+            finally
+            {
+                EventBus.Remove(hook, a);
+                EventBus.Remove(hook, b);
+                UnityEngine.Object.Destroy((GameObject)hook.target);
+            }
+        }
+
+        // A handler that raises another hook with the same argument type doesn't cut off the
+        // outer dispatch.
+        [Fact]
+        public void NestedInvokeLetsTheOuterDispatchFinish()
+        {
+            var outer = new EventHook(BoltEvents.Custom, new GameObject("outer"));
+            var inner = new EventHook(BoltEvents.Custom, new GameObject("inner"));
+            var received = new List<string>();
+            Action<string> first = args =>
+            {
+                received.Add("first " + args);
+                EventBus.Invoke(inner, "y");
+            };
+            Action<string> second = args => received.Add("second " + args);
+            Action<string> nested = args => received.Add("nested " + args);
+
+            try
+            {
+                EventBus.Add(outer, first);
+                EventBus.Add(outer, second);
+                EventBus.Add(inner, nested);
+
+                EventBus.Invoke(outer, "x");
+
+                Assert.Equal(new[] { "first x", "nested y", "second x" }, received);
+            }
+            finally
+            {
+                EventBus.Remove(outer, first);
+                EventBus.Remove(outer, second);
+                EventBus.Remove(inner, nested);
+                UnityEngine.Object.Destroy((GameObject)outer.target);
+                UnityEngine.Object.Destroy((GameObject)inner.target);
+            }
+        }
+
         [Fact]
         public void ThrowingHandlerIsLoggedWithTargetAndOthersRun()
         {

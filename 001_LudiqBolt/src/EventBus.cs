@@ -41,20 +41,23 @@ namespace Ludiq.Bolt
                 array[count++] = handler;
             }
 
+            /// <summary>
+            /// Takes off the first stored copy of the handler, if the used slots hold one.
+            /// </summary>
             public void Remove(Delegate handler)
 			{
-                for (int i = 0; i < array.Length; i++)
+                for (int i = 0; i < count; i++)
 				{
                     if (ReferenceEquals(array[i], handler))
 					{
-                        for (int j = i; j < array.Length - 1; j++)
+                        for (int j = i; j < count - 1; j++)
                         {
                             array[j] = array[j + 1];
                         }
 
-                        array[array.Length - 1] = default;
+                        array[--count] = default;
 
-                        count--;
+                        return;
                     }
 				}
 			}
@@ -62,7 +65,8 @@ namespace Ludiq.Bolt
 
         /// <summary>
         /// One scratch snapshot for each TArgs, shared by every Invoke with that argument type and
-        /// reused so dispatch doesn't allocate.
+        /// reused so dispatch doesn't allocate. A nested Invoke takes the slots after the outer
+        /// one's and gives them back when it is done.
         /// </summary>
         private static class FastHandlerListCombiner<TArgs>
 		{
@@ -71,16 +75,16 @@ namespace Ludiq.Bolt
 			public static Action<TArgs>[] array = new Action<TArgs>[baseCapacity];
 			public static int count;
 
-            public static void Reset()
+            public static void Reset(int start)
 			{
-                // Clears the used slots so finished dispatches don't keep delegates and their
+                // Clears the slots from start so finished dispatches don't keep delegates and their
                 // targets alive.
-                for (int i = 0; i < count; i++)
+                for (int i = start; i < count; i++)
                 {
                     array[i] = default;
                 }
 
-                count = 0;
+                count = start;
             }
 
             public static void Add(Action<TArgs> handler)
@@ -120,7 +124,7 @@ namespace Ludiq.Bolt
 
 		public static void Invoke<TArgs>(EventHook hook, TArgs args)
 		{
-            FastHandlerListCombiner<TArgs>.Reset();
+            var start = FastHandlerListCombiner<TArgs>.count;
 
             if (events.TryGetValue(hook, out var invocationList))
             {
@@ -136,7 +140,9 @@ namespace Ludiq.Bolt
             }
 
             // Runs the snapshot, so a handler added during dispatch waits for the next Invoke.
-            for (var i = 0; i < FastHandlerListCombiner<TArgs>.count; i++)
+            var end = FastHandlerListCombiner<TArgs>.count;
+
+            for (var i = start; i < end; i++)
 			{
 				var currentHandler = FastHandlerListCombiner<TArgs>.array[i];
 
@@ -168,6 +174,8 @@ namespace Ludiq.Bolt
 					}
 				}
 			}
+
+            FastHandlerListCombiner<TArgs>.Reset(start);
 		}
 
 		public static void Invoke(EventHook hook)
