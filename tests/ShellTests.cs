@@ -240,6 +240,7 @@ namespace Ludiq.Bolt.Tests
                 var @class = TestClasses.NewClass();
                 var graph = new TestClassGraph { name = "Move" };
                 @class.graphs.Add(graph);
+                @class.graphs.Add(new TestClassGraph { name = "Jump", createInstanceOnClass = false });
                 var go = new GameObject("Player");
                 var component = go.AddBoltComponent(@class);
                 IBoltClassShell shell = component;
@@ -256,6 +257,7 @@ namespace Ludiq.Bolt.Tests
                 component.Set("score", 4);
                 Assert.Equal(4, component.Get<int>(Guid.Parse(TestClasses.ScoreGuid)));
                 Assert.Equal($"Move(1, 2) on {component}", component.Invoke<string>("Move", 1, 2));
+                Assert.Equal($"Jump(3) on {component}", component.Invoke<string>("Jump", 3));
                 Assert.False(component.Toggle("Move"));
                 Assert.False(component.IsActive(graph.guid));
                 component.Activate("Move");
@@ -407,6 +409,8 @@ namespace Ludiq.Bolt.Tests
             Assert.Equal(1, generated.GetMemberLuid(Guid.Parse(TestClasses.ScoredGuid)));
 
             var helper = go.AddGeneratedComponent<ShellHelperGenerated>();
+            Assert.True(helper.isActive);
+            Assert.Equal("Missing member: 3", Fails<BoltApiException>(() => helper.shell.Get<int>(3)).Message);
             Assert.Same(go, helper.gameObject);
             Assert.Same(helper, go.GetGeneratedComponent<ShellHelperGenerated>());
             Assert.Same(helper, generated.GetGeneratedComponent<ShellHelperGenerated>());
@@ -414,6 +418,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Same(generated, component.ToGenerated<TestGenerated>());
             Assert.Null(component.AsGenerated<ShellHelperGenerated>());
             UnityEngine.Object.Destroy(go);
+            Assert.False(helper.isActive);
         }
 
         [Fact]

@@ -273,7 +273,10 @@ namespace Ludiq.Bolt
                 UninstantiateGenerated();
             }
 
-            BoltTypeShells.Remove(shell);
+            if (@class != null)
+            {
+                BoltTypeShells.Remove(shell);
+            }
         }
 
         public void Dispose()
@@ -355,6 +358,7 @@ namespace Ludiq.Bolt
         public T InitializeGenerated<T>()
         {
             InstantiateGenerated(CreateGeneratedClassInstantiator(typeof(T)));
+            data.runtimeMode = EffectiveRuntimeMode.Generated;
             return (T)generated;
         }
 
@@ -443,7 +447,7 @@ namespace Ludiq.Bolt
 
         public GraphReference GetOrCreateGraphInstance(IBoltClassGraph graph)
         {
-            if (isLive && live.isInstantiated)
+            if (isLive && live.isInstantiated && live.graphInstances.ContainsKey(graph))
             {
                 return GetGraphInstance(graph);
             }
