@@ -78,7 +78,9 @@ namespace Ludiq.Bolt.Tests
             var @class = TestClasses.NewClass();
             var score = @class.variables.Single();
             var raised = new List<string>();
+            var senders = new List<object>();
             @class.PropertyChanged += (sender, args) => raised.Add(args.PropertyName);
+            @class.PropertyChanged += (sender, args) => senders.Add(sender);
 
             @class.name = "Scorer";
             @class.scope = BoltClassScope.Component;
@@ -91,6 +93,7 @@ namespace Ludiq.Bolt.Tests
             @class.variables.Add(new BoltClassVariable { name = "lives", type = typeof(int) });
 
             Assert.Equal(new[] { "name", "scope", "name", "name", "members" }, raised);
+            Assert.Same(score, senders[2]);
         }
 
         [Fact]
@@ -274,6 +277,10 @@ namespace Ludiq.Bolt.Tests
 
             reader.values["commonType"] = typeof(int);
             Assert.Equal(typeof(int), formatter.Deserialize(reader).commonType);
+
+            reader.values.Clear();
+            reader.values["compiled"] = typeof(short);
+            Assert.Equal(typeof(short), formatter.Deserialize(reader).commonType);
 
             var @class = TestClasses.NewClass();
             reader.values.Clear();

@@ -278,7 +278,7 @@ namespace Ludiq
 
             collections.Add(new IncludedCollection<TSubItem>(collection));
             collection.CollectionChanged += (sender, args) => OnCollectionChanged(this, args);
-            collection.ItemPropertyChanged += (sender, args) => ItemPropertyChanged?.Invoke(this, args);
+            collection.ItemPropertyChanged += (sender, args) => ItemPropertyChanged?.Invoke(sender, args);
         }
 
         public bool TryGetValue(TKey key, out TItem value)

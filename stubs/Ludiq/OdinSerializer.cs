@@ -1,6 +1,8 @@
 // Stand-in for the Ludiq base framework (its Odin serializer): a small working replacement written from the plug-in's callers; not the framework.
 using System;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using UnityEngine.Serialization;
 
 namespace Ludiq.OdinSerializer
 {
@@ -28,7 +30,8 @@ namespace Ludiq.OdinSerializer
 
     /// <summary>
     /// Reads an object of type T from named entries: each field marked [SerializeAs] (over the whole type
-    /// hierarchy) takes the entry of that name when the reader has one.
+    /// hierarchy) takes the entry of that name when the reader has one, else the entry under one of its
+    /// [FormerlySerializedAs] names.
     /// </summary>
     public abstract class ReflectionOrEmittedBaseFormatter<T> where T : class
     {
@@ -50,7 +53,14 @@ namespace Ludiq.OdinSerializer
 
             foreach (var (field, name) in KeptMembers.SerializeAsFields(value.GetType()))
             {
-                if (reader.TryReadEntry(name, out var entry))
+                var found = reader.TryReadEntry(name, out var entry);
+
+                foreach (var former in field.GetCustomAttributes<FormerlySerializedAsAttribute>())
+                {
+                    found = found || reader.TryReadEntry(former.oldName, out entry);
+                }
+
+                if (found)
                 {
                     field.SetValue(value, entry);
                 }

@@ -35,6 +35,9 @@ namespace UnityEngine.Serialization
     {
         public FormerlySerializedAsAttribute(string oldName)
         {
+            this.oldName = oldName;
         }
+
+        public string oldName { get; }
     }
 }
