@@ -186,6 +186,7 @@ namespace Ludiq.Bolt.Tests
 
             Assert.False(invalid.isValid);
             Assert.Equal(-1, (int)invalid);
+            Assert.Null(invalid.AsGenerated());
             Assert.Equal(fallback, invalid.ToString());
             Assert.Equal(0, invalid.CompareTo((BoltEnumValue)green));
             Assert.Equal(0, ((BoltEnumValue)green).CompareTo(invalid));

@@ -94,7 +94,7 @@ namespace Ludiq.Bolt
 		{
 			Type generatedEnumType;
 
-			if (type == null || !RuntimeCodebase.TryDeserializeType(type.generatedTypeName, out generatedEnumType))
+			if (!isValid || !RuntimeCodebase.TryDeserializeType(type.generatedTypeName, out generatedEnumType))
 			{
 				return null;
 			}
