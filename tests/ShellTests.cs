@@ -183,12 +183,19 @@ namespace Ludiq.Bolt.Tests
             IBoltClassShell shell = asset;
             shell.trait.@class = @class;
             Assert.IsType<ShellAssetGenerated>(shell.data.generated);
+            var changes = 0;
+            shell.trait.PropertyChanged += (sender, args) => changes++;
 
             Send(asset, "OnDisable");
             Assert.Null(shell.data.generated);
             Assert.False(shell.data.isAlive);
+            @class.name = "Asleep";
+            Assert.Equal(0, changes);
 
             Send(asset, "OnEnable");
+            ((ISerializationCallbackReceiver)shell.trait).OnAfterDeserialize();
+            @class.name = "Awake";
+            Assert.Equal(1, changes);
             var generated = Assert.IsType<ShellAssetGenerated>(shell.data.generated);
             Assert.True(generated.isActive);
             Assert.Equal(10, generated.score);
@@ -374,10 +381,14 @@ namespace Ludiq.Bolt.Tests
         public void InvokeEvent_ChecksArgumentCountAndTypes()
         {
             var @class = TestClasses.NewClass();
+            var said = new BoltClassEvent { name = "Said" };
+            said.parameters.Add(new BoltClassEventParameter { name = "text", type = typeof(string) });
+            @class.events.Add(said);
             var go = new GameObject("Player");
             var trait = ((IBoltClassShell)go.AddBoltComponent(@class)).trait;
             var calls = 0;
             trait.AddEventHandler(Scored(@class), _ => calls++);
+            trait.AddEventHandler(said, args => calls += args[0] == null ? 10 : 0);
 
             Assert.Contains("count", Assert.Throws<InvalidOperationException>(() => trait.InvokeEvent(Scored(@class), new object[0])).Message);
             Assert.Contains("count", Assert.Throws<InvalidOperationException>(() => trait.InvokeEvent(Scored(@class), new object[] { 1, 2 })).Message);
@@ -386,7 +397,8 @@ namespace Ludiq.Bolt.Tests
             Assert.Equal(0, calls);
 
             trait.InvokeEvent(Scored(@class), new object[] { 1 });
-            Assert.Equal(1, calls);
+            trait.InvokeEvent(said, new object[] { null });
+            Assert.Equal(11, calls);
             UnityEngine.Object.Destroy(go);
         }
 

@@ -115,6 +115,8 @@ namespace Ludiq.Bolt
         {
             if (@class != null)
             {
+                // Taken off first, so watching again after Dispose or a second load subscribes once.
+                @class.PropertyChanged -= OnClassPropertyChanged;
                 @class.PropertyChanged += OnClassPropertyChanged;
             }
         }
@@ -222,6 +224,7 @@ namespace Ludiq.Bolt
         {
             if (data.isAlive) return;
             data.isAlive = true;
+            StartWatchingClass();
             Instantiate();
         }
 
@@ -282,6 +285,7 @@ namespace Ludiq.Bolt
         public void Dispose()
         {
             Uninstantiate();
+            StopWatchingClass();
             data.isAlive = false;
             data.runtimeMode = EffectiveRuntimeMode.Idle;
             ClearLiveData();
@@ -685,7 +689,7 @@ namespace Ludiq.Bolt
                 var arg = args[i];
                 var parameter = @event.parameters[i];
 
-                if (!parameter.type.IsInstanceOfType(arg))
+                if (!parameter.type.IsInstanceOfTypeNullable(arg))
                 {
                     throw new InvalidOperationException($"Argument type mismatch. Expected {parameter.type}, received {arg?.GetType().ToString() ?? "null"}.");
                 }
