@@ -89,7 +89,7 @@ namespace Ludiq.Bolt
 
         public TComponent GetComponentInParent(Object uo, TType type, bool includeInactive = false)
         {
-            var component = ComponentHolderProtocol.GetComponentInParent<TComponent>(uo);
+            var component = ComponentHolderProtocol.GetComponentInParent<TComponent>(uo, includeInactive);
 
             if (component == null)
             {

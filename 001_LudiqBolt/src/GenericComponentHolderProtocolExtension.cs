@@ -89,7 +89,7 @@ namespace Ludiq.Bolt
 
         public T GetComponentInParent<T>(Object uo, bool includeInactive = false) where T : TBase
         {
-            var component = ComponentHolderProtocol.GetComponentInParent<TComponent>(uo);
+            var component = ComponentHolderProtocol.GetComponentInParent<TComponent>(uo, includeInactive);
 
             if (component == null)
             {
@@ -163,6 +163,7 @@ namespace Ludiq.Bolt
             finally
             {
                 results.Free();
+                subResults.Free();
             }
         }
 
@@ -195,6 +196,7 @@ namespace Ludiq.Bolt
             finally
             {
                 results.Free();
+                subResults.Free();
             }
         }
 

@@ -65,7 +65,7 @@ namespace Ludiq
             uo.GameObject().GetComponentsInChildren(includeInactive, results);
         }
 
-        public static T GetComponentInParent<T>(UnityObject uo) => uo.GameObject().GetComponentInParent<T>();
+        public static T GetComponentInParent<T>(UnityObject uo, bool includeInactive) => uo.GameObject().GetComponentInParent<T>(includeInactive);
 
         public static void GetComponentsInParent<T>(UnityObject uo, bool includeInactive, List<T> results)
         {

@@ -134,7 +134,10 @@ namespace UnityEngine
             }
         }
 
-        public T GetComponentInParent<T>()
+        /// <summary>
+        /// As in the children lookups, includeInactive is accepted and ignored.
+        /// </summary>
+        public T GetComponentInParent<T>(bool includeInactive)
         {
             for (var current = ownTransform; current is not null; current = current.parent)
             {
