@@ -10,6 +10,7 @@ namespace Ludiq.Bolt
             // Sorting happens on a pooled copy, so the caller's sequence is never reordered; the
             // finally block returns the copy to the pool.
             var sortedElements = XListPool.ToListPooled(elements);
+            var addedElements = ListPool<IGraphElement>.New();
 
             try
             {
@@ -32,6 +33,7 @@ namespace Ludiq.Bolt
                         }
 
                         base.Add(element);
+                        addedElements.Add(element);
                     }
                     catch (System.Exception ex)
                     {
@@ -39,16 +41,17 @@ namespace Ludiq.Bolt
                     }
                 }
 
-                // The single Add notification lists the whole sorted batch and is raised only when
-                // resuming returns true.
+                // The single Add notification lists the elements of the batch that were added, in
+                // sorted order, and is raised only when resuming returns true.
                 if (ResumeCollectionChangeNotifications(false))
                 {
-                    OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, sortedElements));
+                    OnCollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, addedElements));
                 }
             }
             finally
             {
                 XListPool.Free(sortedElements);
+                XListPool.Free(addedElements);
             }
         }
 
