@@ -12,13 +12,13 @@ namespace Ludiq.Bolt
         Guid _guid = Guid.NewGuid();
 
         [SerializeAs("name")]
-        string _label;
+        string _name;
 
         [SerializeAs("summary")]
         string _summary;
 
         [SerializeAs("defaultValue")]
-        object _defaultvalue;
+        object _defaultValue;
 
         [SerializeAs("hasDefaultValue")]
         bool _hasDefaultValue;
@@ -65,7 +65,7 @@ namespace Ludiq.Bolt
         [InspectorDelayed]
         public string name
         {
-            get { return _label; }
+            get { return _name; }
             set
             {
                 if (value == name)
@@ -73,7 +73,7 @@ namespace Ludiq.Bolt
                     return;
                 }
 
-                _label = value;
+                _name = value;
                 OnPropertyChanged(nameof(name));
             }
         }
@@ -116,12 +116,12 @@ namespace Ludiq.Bolt
                 {
                     if (supportsDefaultValue)
                     {
-                        _defaultvalue = TypeUtility.PseudoDefault(type.instanceType);
+                        _defaultValue = TypeUtility.PseudoDefault(type.instanceType);
                     }
                     else
                     {
                         _hasDefaultValue = false;
-                        _defaultvalue = null;
+                        _defaultValue = null;
                     }
                 }
 
@@ -153,7 +153,7 @@ namespace Ludiq.Bolt
         [InspectorLabel("Default")]
         public object defaultValue
         {
-            get { return _defaultvalue; }
+            get { return _defaultValue; }
             set
             {
                 if (type == null)
@@ -173,7 +173,7 @@ namespace Ludiq.Bolt
                     return;
                 }
 
-                _defaultvalue = value;
+                _defaultValue = value;
                 OnPropertyChanged(nameof(defaultValue));
             }
         }

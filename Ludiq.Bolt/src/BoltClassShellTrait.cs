@@ -167,16 +167,16 @@ namespace Ludiq.Bolt
         {
             if (ClassPropertyChangeRequiresReinstantiation(sender, args))
             {
-                var r = isInstantiated;
+                var wasInstantiated = isInstantiated;
 
-                if (r)
+                if (wasInstantiated)
                 {
                     Uninstantiate();
                 }
 
                 Validate();
 
-                if (r)
+                if (wasInstantiated)
                 {
                     Instantiate();
                 }
@@ -842,11 +842,11 @@ namespace Ludiq.Bolt
 
         private static Func<IBoltClassShell, IGeneratedClass> CreateGeneratedClassInstantiator(Type generatedType)
         {
-            var _instantiator = generatedType.GetConstructors().Single();
+            var constructor = generatedType.GetConstructors().Single();
 
             return (instance) =>
             {
-                return _instantiator.Invoke(new object[] { instance }).CastTo<IGeneratedClass>();
+                return constructor.Invoke(new object[] { instance }).CastTo<IGeneratedClass>();
             };
         }
 
@@ -1065,14 +1065,14 @@ namespace Ludiq.Bolt
                 }
                 else
                 {
-                    var m = ResolveMember<IBoltMember>(member);
+                    var resolvedMember = ResolveMember<IBoltMember>(member);
 
-                    if (m is IInvokableBoltClassGraph invokableGraph)
+                    if (resolvedMember is IInvokableBoltClassGraph invokableGraph)
                     {
                         var reference = GetOrCreateGraphInstance(invokableGraph);
                         return invokableGraph.Invoke(reference, args).CastTo<TResult>();
                     }
-                    else if (m is BoltClassEvent evt)
+                    else if (resolvedMember is BoltClassEvent evt)
                     {
                         InvokeEvent(evt, args);
 
@@ -1085,7 +1085,7 @@ namespace Ludiq.Bolt
                     }
                     else
                     {
-                        throw new BoltApiException($"Invoked member must be a graph or event. Found {m.GetType()}");
+                        throw new BoltApiException($"Invoked member must be a graph or event. Found {resolvedMember.GetType()}");
                     }
                 }
             }

@@ -135,20 +135,20 @@ namespace Ludiq.Bolt
 			AfterRemove((BoltEnum)type);
 		}
 
-		private void BeforeAdd(BoltEnum @class)
+		private void BeforeAdd(BoltEnum @enum)
 		{
 		}
 
-		private void AfterAdd(BoltEnum @class)
+		private void AfterAdd(BoltEnum @enum)
 		{
 		}
 
-		private void BeforeRemove(BoltEnum @class)
+		private void BeforeRemove(BoltEnum @enum)
 		{
 			Dispose();
 		}
 
-		private void AfterRemove(BoltEnum @class)
+		private void AfterRemove(BoltEnum @enum)
 		{
 		}
 

@@ -48,11 +48,11 @@ namespace Ludiq.Bolt
 
                 // recurse is called without a null check, so it must be non-null whenever the
                 // graph holds parent elements.
-                if (element is IGraphParentElement element_p && recurse(element_p))
+                if (element is IGraphParentElement parentElement && recurse(parentElement))
                 {
                     // A parent that cannot be entered is skipped without calling
                     // ExitParentElement.
-                    if (!stack.TryEnterParentElementUnsafe(element_p))
+                    if (!stack.TryEnterParentElementUnsafe(parentElement))
                     {
                         continue;
                     }
