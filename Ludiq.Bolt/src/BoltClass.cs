@@ -309,8 +309,8 @@ namespace Ludiq.Bolt
 		string IGraphRootSerializer.SerializeGraphRoot(IGraphRoot root)
 		{
 			// Only the child graph's GUID is written, and the root is looked up from it again on
-			// read; the child graph must be an IGraph.
-			return ((IGraph)root.childGraph).guid.ToString();
+			// read.
+			return root.childGraph.guid.ToString();
 		}
 
 		#endregion

@@ -719,7 +719,7 @@ namespace Ludiq.Bolt
 
         public bool CanDeserializeGraphRoot(string data)
         {
-            if (this.@class == null)
+            if (@class == null)
             {
                 return false;
             }
@@ -729,7 +729,7 @@ namespace Ludiq.Bolt
                 return false;
             }
 
-            if (!this.@class.graphs.TryGetValue(guid, out var graph))
+            if (!@class.graphs.TryGetValue(guid, out var graph))
             {
                 return false;
             }
@@ -941,14 +941,14 @@ namespace Ludiq.Bolt
 
             if (isLive)
             {
-                return (BoltApiMemberIdentifier)member.guid;
+                return member.guid;
             }
             else if (isGenerated)
             {
-                return (BoltApiMemberIdentifier)generated.GetMemberLuid(member.guid);
+                return generated.GetMemberLuid(member.guid);
             }
 
-            return (BoltApiMemberIdentifier)member.guid;
+            return member.guid;
         }
 
         private TMember ResolveMember<TMember>(BoltApiMemberIdentifier id) where TMember : IBoltMember

@@ -267,7 +267,7 @@ namespace Ludiq.Bolt
 
         public override string ToString()
 		{
-			return base.ToString() + " [" + (trait.@class).ToSafeString() + "]";
+			return base.ToString() + " [" + trait.@class.ToSafeString() + "]";
 		}
 
 		#endregion

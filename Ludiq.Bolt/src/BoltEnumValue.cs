@@ -116,7 +116,7 @@ namespace Ludiq.Bolt
 		[Extract(false)]
         public override bool Equals(object obj)
         {
-            return obj is BoltEnumValue && Equals((BoltEnumValue)obj);
+            return obj is BoltEnumValue other && Equals(other);
         }
 
         [Extract(false)]
@@ -171,7 +171,7 @@ namespace Ludiq.Bolt
         [Extract(false)]
         public int CompareTo(object obj)
         {
-            return obj is BoltEnumValue ? CompareTo((BoltEnumValue)obj) : 0;
+            return obj is BoltEnumValue other ? CompareTo(other) : 0;
         }
 
         [Extract(true)]

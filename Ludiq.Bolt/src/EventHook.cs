@@ -36,8 +36,7 @@ namespace Ludiq.Bolt
 
 		public override bool Equals(object obj)
 		{
-			if (!(obj is EventHook)) return false;
-			var other = (EventHook)obj;
+			if (!(obj is EventHook other)) return false;
 			return Equals(other);
 		}
 

@@ -66,12 +66,12 @@ namespace Ludiq.Bolt
 
             // Null is returned as default only when TypeUtility.IsNullable accepts T. For any
             // other T, a null value throws below.
-            if ((value == null) && TypeUtility.IsNullable(typeof(T)))
+            if (value == null && TypeUtility.IsNullable(typeof(T)))
             {
                 return default(T);
             }
 
-            throw new InvalidCastException($"Invalid variable binding: {guid} is a {(value?.GetType()?.ToString() ?? "null")}, expected {typeof(T)}.");
+            throw new InvalidCastException($"Invalid variable binding: {guid} is a {value?.GetType().ToString() ?? "null"}, expected {typeof(T)}.");
         }
 
         public bool isActive { get; private set; }

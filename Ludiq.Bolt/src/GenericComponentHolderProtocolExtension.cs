@@ -239,7 +239,6 @@ namespace Ludiq.Bolt
                 if (Is(component, out T result))
                 {
                     results.Add(result);
-                    continue;
                 }
             }
         }

@@ -38,7 +38,7 @@ namespace Ludiq.Bolt
         UnityObject IGraphRoot.instanceObject => this;
 
         [DoNotSerialize]
-        ScriptableObject IGraphRoot.definitionObject => (ScriptableObject)nest.asset;
+        ScriptableObject IGraphRoot.definitionObject => nest.asset;
 
         [DoNotSerialize]
         public GraphReference instance { get; private set; }

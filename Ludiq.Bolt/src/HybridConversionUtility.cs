@@ -16,7 +16,7 @@ namespace Ludiq.Bolt
 			Identity,
 			GeneratedToShell, // Generated -> Common/Shell
 			ShellToGenerated, // Common/Shell -> Generated
-			Upcast, // Inheritance and impilicit interfaces
+			Upcast, // Inheritance and implicit interfaces
 			Downcast, // Inheritance, and compiled downcasting
 			UnityHierarchy, // Component and GameObject
 			Compiled // Primitives identity, some primitive casts, enums, etc.
@@ -49,12 +49,12 @@ namespace Ludiq.Bolt
 
 			public override bool Equals(object obj)
 			{
-				if (!(obj is ConversionQuery))
+				if (!(obj is ConversionQuery other))
 				{
 					return false;
 				}
 
-				return Equals((ConversionQuery)obj);
+				return Equals(other);
 			}
 
 			public override int GetHashCode()
@@ -106,7 +106,7 @@ namespace Ludiq.Bolt
 			Ensure.That(nameof(type)).IsNotNull(type);
 
 			// A null value gives a null source, which only a nullable destination accepts.
-			return GetConversionType(value != null ? value.GetHybridType() : null, type);
+			return GetConversionType(value?.GetHybridType(), type);
 		}
 
 		private static ConversionType DetermineConversionType(ConversionQuery query)
@@ -196,7 +196,7 @@ namespace Ludiq.Bolt
 			// conversion kind.
 			if (conversionType == ConversionType.Impossible)
 			{
-                throw new InvalidConversionException($"Cannot convert from '{(value != null ? value.GetHybridType().ToString() : null) ?? "null"}' to '{type}'.");
+                throw new InvalidConversionException($"Cannot convert from '{value?.GetHybridType().ToString() ?? "null"}' to '{type}'.");
 			}
 
 			try
@@ -225,7 +225,7 @@ namespace Ludiq.Bolt
 			{
 				// Any failure during conversion is rethrown with both type names and the
 				// conversion kind.
-				throw new InvalidConversionException($"Failed to convert from '{(value != null ? value.GetHybridType().ToString() : null) ?? "null"}' to '{type}' via {conversionType}.", ex);
+				throw new InvalidConversionException($"Failed to convert from '{value?.GetHybridType().ToString() ?? "null"}' to '{type}' via {conversionType}.", ex);
 			}
 		}
 

@@ -166,14 +166,14 @@ namespace Ludiq.Bolt
         {
             Ensure.That(nameof(commonType)).IsNotNull(commonType);
 
-            this._commonType = commonType;
+            _commonType = commonType;
         }
 
         private HybridType(BoltType boltType)
         {
             Ensure.That(nameof(boltType)).IsNotNull(boltType);
 
-            this._boltType = boltType;
+            _boltType = boltType;
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace Ludiq.Bolt
             else if (isBolt)
             {
                 // Bolt types print as the shell type, then "$", then the Bolt type's own text.
-                return $"{_boltType.shellType}${_boltType.ToString()}";
+                return $"{_boltType.shellType}${_boltType}";
             }
             else
             {

@@ -10,14 +10,14 @@ namespace Ludiq.Bolt
 
             while (graph != null)
             {
-                if (graph is IBoltClassGraph && ((IBoltClassGraph)graph).parent != null)
+                if (graph is IBoltClassGraph boltClassGraph && boltClassGraph.parent != null)
                 {
-                    classGraph = (IBoltClassGraph)graph;
+                    classGraph = boltClassGraph;
                     return true;
                 }
-                else if (graph is IEmbedGraph && ((IEmbedGraph)graph).parentElement != null)
+                else if (graph is IEmbedGraph embedGraph && embedGraph.parentElement != null)
                 {
-                    graph = ((IEmbedGraph)graph).parentElement.parentGraph;
+                    graph = embedGraph.parentElement.parentGraph;
                 }
                 else
                 {
@@ -92,15 +92,15 @@ namespace Ludiq.Bolt
 
                 while (graph != null)
                 {
-                    if (graph is IBoltClassGraph && ((IBoltClassGraph)graph).parent != null)
+                    if (graph is IBoltClassGraph boltClassGraph && boltClassGraph.parent != null)
                     {
-                        classGraph = (IBoltClassGraph)graph;
+                        classGraph = boltClassGraph;
                         @class = classGraph.parent;
                         break;
                     }
-                    else if (graph is IEmbedGraph && ((IEmbedGraph)graph).parentElement != null)
+                    else if (graph is IEmbedGraph embedGraph && embedGraph.parentElement != null)
                     {
-                        var parent = ((IEmbedGraph)graph).parentElement;
+                        var parent = embedGraph.parentElement;
                         parentStack.Push(parent);
                         graph = parent.parentGraph;
                     }
