@@ -86,7 +86,7 @@ namespace Ludiq.Bolt.Tests
             return (@class, g, p, e);
         }
 
-        // Job 14: in live runtime each shell gets its own instances of the class graphs.
+        // In live runtime each shell gets its own instances of the class graphs.
         [Fact]
         public void LiveRuntimeInstantiatesClassGraphsPerShell() => TestClasses.Live(() => WithObject(go =>
         {
@@ -125,7 +125,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Empty(GraphInstances.Of(modular));
         }));
 
-        // Job 19: elements keyed by GUID, connections found by either end, merged adds sorted.
+        // Elements keyed by GUID, connections found by either end, merged adds sorted.
         [Fact]
         public void GraphCollectionsKeyElementsAndConnections()
         {
@@ -217,7 +217,7 @@ namespace Ludiq.Bolt.Tests
             map.EnsureItemValid(ac);
         }
 
-        // Job 20: data is made once per element GUID.
+        // Data is made once per element GUID.
         [Fact]
         public void GraphDataIsMadeOncePerGuid()
         {
@@ -237,7 +237,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Same(parent.child, ((GraphData<TestGraph>)childData).definition);
         }
 
-        // Job 21: a ping tag locates an element through its reference; exceptions carry it.
+        // A ping tag locates an element through its reference; exceptions carry it.
         [Fact]
         public void GraphPingsTagWrapAttachAndExtract()
         {
@@ -304,7 +304,7 @@ namespace Ludiq.Bolt.Tests
             return (asset, quiet, parent, inner);
         }
 
-        // Job 22: handlers of a graph and of its child graphs are triggered through a reference.
+        // Handlers of a graph and of its child graphs are triggered through a reference.
         [Fact]
         public void EventDispatchReachesHandlersAndChildGraphs()
         {
@@ -337,7 +337,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Empty(inner.received);
         }
 
-        // Job 23: the class graph, class and class reference of a graph nested two levels down.
+        // The class graph, class and class reference of a graph nested two levels down.
         [Fact]
         public void ClassGraphLookupClimbsEmbeddedGraphs()
         {
@@ -367,7 +367,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Throws<InvalidOperationException>(() => orphan.child.GetClassReference());
         }
 
-        // Job 24 (asset): a new asset references its graph and forwards the graph's changes;
+        // A new asset references its graph and forwards the graph's changes;
         // another graph rebuilds the reference and moves the forwarding.
         [Fact]
         public void GraphAssetReferencesItsGraph()
@@ -394,7 +394,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Throws<InvalidOperationException>(() => asset.graph = null);
         }
 
-        // Job 24 (component): the component instantiates the graph of its nest, from the asset or
+        // The component instantiates the graph of its nest, from the asset or
         // embedded, and releases it when destroyed.
         [Fact]
         public void GraphComponentInstantiatesItsGraph() => WithObject(go =>
@@ -431,7 +431,7 @@ namespace Ludiq.Bolt.Tests
             Assert.False(component.isInstantiated);
         });
 
-        // Job 24 (event component): lifecycle hooks reach the bus keyed by the component, and a
+        // Lifecycle hooks reach the bus keyed by the component, and a
         // class behaviour graph is active while the component is enabled.
         [Fact]
         public void EventGraphComponentRaisesHooksAndActivatesItsGraph() => WithObject(go =>

@@ -21,7 +21,7 @@ namespace Ludiq.Bolt.Tests
 
         private static HybridType H(BoltType type) => type;
 
-        // Job 15: a script asks a shell for its hybrid type and tests it against C# and class types.
+        // A script asks a shell for its hybrid type and tests it against C# and class types.
         [Fact]
         public void HybridTypesDescribeShellsAndCSharpValues() => WithObject(go =>
         {
@@ -103,7 +103,7 @@ namespace Ludiq.Bolt.Tests
             Assert.Null(HybridTypeUtility.InferCommonType(typeof(int), typeof(long)));
         }
 
-        // Job 16: a script converts values between declared types, and hops from a game object to
+        // A script converts values between declared types, and hops from a game object to
         // its class component and back.
         [Fact]
         public void HybridConversionsConvertValuesAndHop() => WithObject(go =>
@@ -204,7 +204,7 @@ namespace Ludiq.Bolt.Tests
             Assert.False("x".Is<string, GameObject>(out _));
         });
 
-        // Job 17: components added and found by a C# type or by a class type.
+        // Components added and found by a C# type or by a class type.
         [Fact]
         public void HybridComponentsAreAddedAndFoundByType() => WithObject(go =>
         {

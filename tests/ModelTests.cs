@@ -21,7 +21,7 @@ namespace Ludiq.Bolt.Tests
     public class ClassDefinitionTests
     {
         [Fact]
-        public void Job_MembersByGuidGraphRootsAndRootSerializer()
+        public void MembersByGuidGraphRootsAndRootSerializer()
         {
             var @class = TestClasses.NewClass();
             var score = @class.variables[Guid.Parse(TestClasses.ScoreGuid)];
@@ -97,7 +97,7 @@ namespace Ludiq.Bolt.Tests
         }
 
         [Fact]
-        public void Rules_KeysOwnershipAndDisposal()
+        public void KeysOwnershipAndDisposal()
         {
             var @class = TestClasses.NewClass();
             var other = TestClasses.NewClass();
@@ -153,7 +153,7 @@ namespace Ludiq.Bolt.Tests
         }
 
         [Fact]
-        public void Job_ValuesCompareCastPrintAndBecomeTheGeneratedEnum()
+        public void ValuesCompareCastPrintAndBecomeTheGeneratedEnum()
         {
             var (@enum, red, green, blue) = NewEnum();
             BoltEnumValue value = green;
@@ -177,7 +177,7 @@ namespace Ludiq.Bolt.Tests
         }
 
         [Fact]
-        public void Rules_InvalidValuesAndOtherEnums()
+        public void InvalidValuesAndOtherEnums()
         {
             var (@enum, red, green, _) = NewEnum();
             var (_, otherRed, _, _) = NewEnum();
@@ -226,7 +226,7 @@ namespace Ludiq.Bolt.Tests
         }
 
         [Fact]
-        public void Job_ClassSavesMembersAndRebuildsOnceDependenciesAreBack()
+        public void ClassSavesMembersAndRebuildsOnceDependenciesAreBack()
         {
             var @class = TestClasses.NewClass();
             var score = @class.variables.Single();
@@ -316,7 +316,7 @@ namespace Ludiq.Bolt.Tests
     public class FilterAndIdentifierTests
     {
         [Fact]
-        public void Job_TypeFilterAcceptsByBaseTypeAndScope()
+        public void TypeFilterAcceptsByBaseTypeAndScope()
         {
             var filter = new BoltTypeFilter(typeof(BoltClass)) { ClassScope = BoltClassScope.Component };
             var component = TestClasses.NewClass();
@@ -356,7 +356,7 @@ namespace Ludiq.Bolt.Tests
         }
 
         [Fact]
-        public void Job_MemberIdentifiersByLuidGuidOrName()
+        public void MemberIdentifiersByLuidGuidOrName()
         {
             var guid = Guid.NewGuid();
             BoltApiMemberIdentifier byLuid = 2;

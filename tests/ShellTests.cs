@@ -73,7 +73,6 @@ namespace Ludiq.Bolt.Tests
             return Assert.IsType<TInner>(error.InnerException);
         }
 
-        // Job 7
         [Fact]
         public void BoltComponent_RunsItsClassThroughTheEngineMessages()
         {
@@ -171,7 +170,6 @@ namespace Ludiq.Bolt.Tests
             Assert.Empty(BoltTypeShells.OfType(a));
         }
 
-        // Job 8
         [Fact]
         public void BoltAsset_InstantiatesWhenEnabledAndDestroysWhenDisabled()
         {
@@ -209,7 +207,6 @@ namespace Ludiq.Bolt.Tests
             Assert.Empty(BoltTypeShells.OfType(@class));
         }
 
-        // Job 9
         [Fact]
         public void ScriptingApi_ReachesTheGeneratedClassByNameGuidAndLuid()
         {
@@ -300,7 +297,6 @@ namespace Ludiq.Bolt.Tests
             });
         }
 
-        // Job 10
         [Fact]
         public void Variables_OverrideAtEditTimeAndHoldTransientValuesAtPlayTime()
         {
@@ -354,7 +350,6 @@ namespace Ludiq.Bolt.Tests
             UnityEngine.Object.Destroy(go);
         }
 
-        // Job 11
         [Fact]
         public void ClassEvents_ReachTheHandlersAddedToTheShell()
         {
@@ -402,7 +397,6 @@ namespace Ludiq.Bolt.Tests
             UnityEngine.Object.Destroy(go);
         }
 
-        // Job 12
         [Fact]
         public void GeneratedClasses_BindFromOverridesAndAreFoundOnTheGameObject()
         {
@@ -481,7 +475,6 @@ namespace Ludiq.Bolt.Tests
             UnityEngine.Object.Destroy(go);
         }
 
-        // Job 13
         [Fact]
         public void Singletons_AreMadeOnceOverallOrOncePerScene()
         {
